@@ -132,6 +132,7 @@ namespace VelriRen.PSA
             var setup = new AppDomainSetup();
             setup.ShadowCopyFiles = "true";
             var domain = AppDomain.CreateDomain(name, null, setup);
+            domain.SetData("assemblyExists", assemblyExists);
             var type = typeof(LoginProxy);
             var value = (LoginProxy)domain.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName);
             value.StartApplication(loginAssemblyPath, loginArgs);
@@ -139,13 +140,14 @@ namespace VelriRen.PSA
 
 		private static void log(string message)
 		{
-
+			Console.WriteLine(message);
 		}
 
 		public class LoginProxy : MarshalByRefObject
 		{
 			public void StartApplication(string loginAssemblyPath, string[] loginArgs)
 			{
+				assemblyExists = (bool)AppDomain.CurrentDomain.GetData("assemblyExists");
 				var startApp = Assembly.LoadFrom(loginAssemblyPath);
 				startApplication(startApp, loginArgs);
 			}
