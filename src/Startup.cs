@@ -185,7 +185,7 @@ namespace VelriRen.PSA
 
 			private MethodInfo getMain(Type startUp)
 			{
-				MethodInfo method = startUp.GetMethod("Main");
+				MethodInfo method = startUp.GetMethod("Main", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
 				return method;
 			}
 
