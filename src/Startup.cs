@@ -70,20 +70,20 @@ namespace VelriRen.PSA
 
 		public static string getLoginAssemblyPath(string assemblyLocation)
 		{
-			var verionFolderRoot = Directory.GetDirectories(assemblyLocation);
+			var versionFolders = Directory.GetDirectories(assemblyLocation);
 			// sort directories in mem descending so that only top version pulled
-			verionFolderRoot = verionFolderRoot
+			versionFolders = versionFolders
 				.OrderByDescending(c => c).ToArray();
 
-			if (verionFolderRoot == null || verionFolderRoot.Length == 0)
+			if (versionFolders == null || versionFolders.Length == 0)
 			{
 				loginAssemblyFile = "";
 			}
 			else
 			{
-				for (int i = 0; i < verionFolderRoot.Length; i++)
+				for (int i = 0; i < versionFolders.Length; i++)
 				{
-					var directory = verionFolderRoot[i];
+					var directory = versionFolders[i];
 					// Get the folder name
 					var directoryName = Path.GetFileName(directory);
 
@@ -134,8 +134,8 @@ namespace VelriRen.PSA
             var domain = AppDomain.CreateDomain(name, null, setup);
             domain.SetData("assemblyExists", assemblyExists);
             var type = typeof(LoginProxy);
-            var value = (LoginProxy)domain.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName);
-            value.StartApplication(loginAssemblyPath, loginArgs);
+            var proxy = (LoginProxy)domain.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName);
+            proxy.StartApplication(loginAssemblyPath, loginArgs);
 		}
 
 		private static void log(string message)
