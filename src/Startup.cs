@@ -114,10 +114,7 @@ namespace VelriRen.PSA
 				var loginVersion = new Version(loginVersionString);
 				var defaultLoginVersion = new Version(defaultVersion);
 
-				var result = loginVersion.CompareTo(defaultLoginVersion);
-
-				var isNewer = result > 0;
-				return isNewer;
+				return loginVersion.CompareTo(defaultLoginVersion) > 0;
 			}
 			catch (Exception e)
 			{
@@ -128,10 +125,9 @@ namespace VelriRen.PSA
 
 		protected static void loadLoginAssembly(string loginAssemblyPath, string[] loginArgs)
 		{ 
-            string name = "login";
             var setup = new AppDomainSetup();
             setup.ShadowCopyFiles = "true";
-            var domain = AppDomain.CreateDomain(name, null, setup);
+            var domain = AppDomain.CreateDomain("login", null, setup);
             domain.SetData("assemblyExists", assemblyExists);
             var type = typeof(LoginProxy);
             var proxy = (LoginProxy)domain.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName);
@@ -148,8 +144,7 @@ namespace VelriRen.PSA
 			public void StartApplication(string loginAssemblyPath, string[] loginArgs)
 			{
 				assemblyExists = (bool)AppDomain.CurrentDomain.GetData("assemblyExists");
-				var startApp = Assembly.LoadFrom(loginAssemblyPath);
-				startApplication(startApp, loginArgs);
+				startApplication(Assembly.LoadFrom(loginAssemblyPath), loginArgs);
 			}
 
 			private void startApplication(Assembly startUpAssembly, string[] args)
@@ -185,8 +180,7 @@ namespace VelriRen.PSA
 
 			private MethodInfo getMain(Type startUp)
 			{
-				MethodInfo method = startUp.GetMethod("Main", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
-				return method;
+				return startUp.GetMethod("Main", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
 			}
 
 			private void invokeMainMethod(string[] args, MethodInfo methodInfo, Type startUp)

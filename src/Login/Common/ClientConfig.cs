@@ -58,11 +58,7 @@ namespace VelriRen.PSA.Login.Common
 
         public static string GetLoginAssemblyPath(PsaAppFilesLocation filesLocation, PsaCacheFilesLocation cacheLocation)
         {
-            string pathTemp = GetRootPath(filesLocation, cacheLocation);
-
-			pathTemp = Path.Combine(pathTemp, "login");
-
-			return pathTemp;
+            return Path.Combine(GetRootPath(filesLocation, cacheLocation), "login");
         }
     }
 }
