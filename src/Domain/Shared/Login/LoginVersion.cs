@@ -24,7 +24,7 @@ namespace VelriRen.PSA.Domain.Shared.Login
 		{
 			string[] splitVersion = assemblyVersion.Split('.');
 			int[] intSplitVersion = System.Array.ConvertAll(splitVersion, int.Parse);
-			if (splitVersion.Length == 0 || splitVersion.Length < 2)
+			if (splitVersion.Length < 2)
 			{
 				return ReleaseVersionNumber;
 			}
